@@ -87,7 +87,6 @@ namespace iSalesTicketExpress
                 }
             }
             catch { }
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             iSalesAppContext appContext = new iSalesAppContext();
@@ -103,7 +102,7 @@ namespace iSalesTicketExpress
                 .Build();
 
             // start Web Service host
-            host.RunAsync();
+            System.Threading.Tasks.Task.Run(() => host.RunAsync()); // off the tray's synchronization context, which Exit blocks
 
 
             // start System tray app host

@@ -62,7 +62,7 @@ namespace iSalesTicketExpress
             get;
             set;
         }
-        public string AutoUpdatorURL = "https://updates.example/updates/isalesticketexpress.xml";
+        public string AutoUpdatorURL = Program.Configuration["AutoUpdatorURL"] ?? "https://updates.example/updates/isalesticketexpress.xml";
 
         private IContainer menuStripContainer = new Container();
 

@@ -4,7 +4,6 @@ namespace iSalesTicketExpress
     using System.Runtime.Serialization;
 
     [Serializable]
-    [DataContract]
     public class FulfillSearchResponseItem
     {
         public Guid? FulfillUID { get; set; }

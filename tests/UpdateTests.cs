@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace iSalesTicketExpress.Tests {
+    public class UpdateTests {
+        [Fact]
+        public void CheckForUpdateFetchesTheUpdateFileNamedBySetting() {
+            TcpListener freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            string updateUrl = "http://127.0.0.1:" + ((IPEndPoint)freePort.LocalEndpoint).Port + "/update/";
+            freePort.Stop();
+            int fetched = 0;
+            using (HttpListener updateServer = new HttpListener()) {
+                updateServer.Prefixes.Add(updateUrl);
+                updateServer.Start();
+                new Thread(() => {
+                    while (updateServer.IsListening) {
+                        HttpListenerContext request = updateServer.GetContext();
+                        Interlocked.Increment(ref fetched);
+                        // not newer than the running program, so no dialog opens
+                        byte[] file = Encoding.UTF8.GetBytes("<item><version>0.0.0.1</version><url>setup.exe</url></item>");
+                        request.Response.OutputStream.Write(file, 0, file.Length);
+                        request.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+
+                WebService.UseSettings(new Dictionary<string, string> { { "AutoUpdatorURL", updateUrl + "isalesticketexpress.xml" } });
+                using (iSalesAppContext appContext = new iSalesAppContext()) {
+                    Assert.Equal(1, fetched);
+                    appContext.UpdateSoftware();
+                    Assert.Equal(2, fetched);
+                }
+            }
+        }
+    }
+}
