@@ -42,6 +42,16 @@ namespace iSalesTicketExpress.Tests {
             Program.Configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
         }
 
+        // Settings for the TexLogo stand-in on a new temp TEX folder, with texparm.txt holding parms (none: no file).
+        public static Dictionary<string, string> TexSettings(string parms) {
+            string texDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(texDirectory);
+            if (parms != null) {
+                File.WriteAllText(Path.Combine(texDirectory, "texparm.txt"), parms);
+            }
+            return new Dictionary<string, string> { { "TexLogoType", "texlogo6.TexLogo, TexLogo" }, { "TexDirectory", texDirectory } };
+        }
+
         public JObject Get(string path) {
             return JObject.Parse(client.GetStringAsync(Url + path).Result);
         }

@@ -16,11 +16,12 @@ namespace iSalesTicketExpress
         public string ErrorMessage { get; set; }
         public string Tickets { get; set; }
         public string TransactionId { get; set; }
+        string TexDirectory => Program.Configuration["TexDirectory"] ?? @"C:\TEX60";
 
         public TicketExpress()
         {
-            Directory.SetCurrentDirectory(@"C:\TEX60");
-            Type type = Type.GetTypeFromProgID("texlogo6.TexLogo");
+            Directory.SetCurrentDirectory(TexDirectory);
+            Type type = Type.GetType(Program.Configuration["TexLogoType"] ?? "") ?? Type.GetTypeFromProgID("texlogo6.TexLogo");
             oTex = Activator.CreateInstance(type);
         }
 
@@ -112,7 +113,7 @@ namespace iSalesTicketExpress
             sError = "";
             try
             {
-                Directory.SetCurrentDirectory(@"C:\TEX60");
+                Directory.SetCurrentDirectory(TexDirectory);
                 oTex.Setup();
                 return true;
             }
@@ -131,7 +132,7 @@ namespace iSalesTicketExpress
             sError = "";
             try
             {
-                Directory.SetCurrentDirectory(@"C:\TEX60");
+                Directory.SetCurrentDirectory(TexDirectory);
 
                 if (Convert.ToBoolean(oTex.MyEval(sDayFile)))
                 {
