@@ -175,7 +175,7 @@ namespace iSalesTicketExpress
             return returnValue;
         }
         public void LoadPrinterSettings() {
-            var test = Program.Configuration.GetSection("PrinterSettings").Value;
+            ISalesPrinterSettings = Program.Configuration.GetSection("PrinterSettings").Get<List<ISalesPrinterSetting>>();
             if (ISalesPrinterSettings == null)
             {
 
