@@ -8,12 +8,14 @@ namespace iSalesTicketExpress {
         // This method gets called by the runtime. Use this method to add services to the container.
         public void ConfigureServices(IServiceCollection services) {
             services.AddMvc();
+            services.AddSignalR();
         }
         public void Configure(IApplicationBuilder app) {
             app.UseCors(x => x
                 .AllowAnyOrigin()
                 .AllowAnyMethod()
                 .AllowAnyHeader());
+            app.UseSignalR(routes => routes.MapHub<ISalesHub>("/iSalesHub"));
             app.UseMvc();
         }
     }
