@@ -15,7 +15,7 @@ namespace iSalesTicketExpress.Tests {
         };
 
         static bool Printed(string text) {
-            string pdfFolder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            string pdfFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             for (int second = 0; second < 60; second++, Thread.Sleep(1000)) {
                 if (Directory.Exists(pdfFolder) && Directory.GetFiles(pdfFolder, "*.pdf").Any(pdf => PdfText(pdf).Contains(text))) {
                     return true;

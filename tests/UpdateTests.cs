@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -9,10 +8,7 @@ namespace iSalesTicketExpress.Tests {
     public class UpdateTests {
         [Fact]
         public void CheckForUpdateFetchesTheUpdateFileNamedBySetting() {
-            TcpListener freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            string updateUrl = "http://127.0.0.1:" + ((IPEndPoint)freePort.LocalEndpoint).Port + "/update/";
-            freePort.Stop();
+            string updateUrl = WebService.FreeLoopbackUrl() + "/update/";
             int fetched = 0;
             using (HttpListener updateServer = new HttpListener()) {
                 updateServer.Prefixes.Add(updateUrl);

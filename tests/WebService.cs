@@ -29,13 +29,18 @@ namespace iSalesTicketExpress.Tests {
             // no message loop runs here (Program.Main's Application.Run does), so awaits must not go to one
             WindowsFormsSynchronizationContext.AutoInstall = false;
             appContext = new iSalesAppContext();
-            TcpListener freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)freePort.LocalEndpoint).Port;
-            freePort.Stop();
+            Url = FreeLoopbackUrl();
             host = new WebHostBuilder().ConfigureServices(services => services.AddSingleton(appContext))
                 .UseKestrel().UseStartup<Startup>().UseUrls(Url).Build();
             host.Start();
+        }
+
+        public static string FreeLoopbackUrl() {
+            TcpListener freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            int port = ((IPEndPoint)freePort.LocalEndpoint).Port;
+            freePort.Stop();
+            return "http://127.0.0.1:" + port;
         }
 
         public static void UseSettings(Dictionary<string, string> settings) {

@@ -10,11 +10,11 @@ using System.Text;
 namespace texlogo6 {
     public class TexLogo {
         const string ParmFile = "texparm.txt";
-        Dictionary<string, string> parms;
+        Dictionary<string, string> texParms;
         readonly Dictionary<string, List<string>> transactionBarcodes = new Dictionary<string, List<string>>();
 
         public void Setup() {
-            parms = File.ReadAllLines(ParmFile).Where(line => line.Contains("="))
+            texParms = File.ReadAllLines(ParmFile).Where(line => line.Contains("="))
                 .ToDictionary(line => line.Substring(0, line.IndexOf('=')).Trim(), line => line.Substring(line.IndexOf('=') + 1).Trim());
         }
 
@@ -54,9 +54,9 @@ namespace texlogo6 {
                 barcodes.Add(trans[0, 1].Replace("/", "") + ticket);
             }
             transactionBarcodes[transactionId] = barcodes;
-            this.parms["oWinParm.next_ticke"] = (next + quantity).ToString();
-            this.parms["oselltex.nuniquenumber"] = transactionId;
-            File.WriteAllLines(ParmFile, this.parms.Select(parm => parm.Key + "=" + parm.Value));
+            texParms["oWinParm.next_ticke"] = (next + quantity).ToString();
+            texParms["oselltex.nuniquenumber"] = transactionId;
+            File.WriteAllLines(ParmFile, texParms.Select(parm => parm.Key + "=" + parm.Value));
         }
 
         public string GetBarcodesFromLastTransaction(string transactionId) {
@@ -69,7 +69,7 @@ namespace texlogo6 {
 
         string Value(string name) {
             string value;
-            if (!parms.TryGetValue(name.Trim(), out value)) {
+            if (!texParms.TryGetValue(name.Trim(), out value)) {
                 throw new ArgumentException("Unknown TEX variable " + name.Trim());
             }
             return value;
