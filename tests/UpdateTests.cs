@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
@@ -14,13 +15,18 @@ namespace iSalesTicketExpress.Tests {
                 updateServer.Prefixes.Add(updateUrl);
                 updateServer.Start();
                 new Thread(() => {
-                    while (updateServer.IsListening) {
-                        HttpListenerContext request = updateServer.GetContext();
-                        Interlocked.Increment(ref fetched);
-                        // not newer than the running program, so no dialog opens
-                        byte[] file = Encoding.UTF8.GetBytes("<item><version>0.0.0.1</version><url>setup.exe</url></item>");
-                        request.Response.OutputStream.Write(file, 0, file.Length);
-                        request.Response.Close();
+                    try {
+                        while (updateServer.IsListening) {
+                            HttpListenerContext request = updateServer.GetContext();
+                            Interlocked.Increment(ref fetched);
+                            // not newer than the running program, so no dialog opens
+                            byte[] file = Encoding.UTF8.GetBytes("<item><version>0.0.0.1</version><url>setup.exe</url></item>");
+                            request.Response.OutputStream.Write(file, 0, file.Length);
+                            request.Response.Close();
+                        }
+                    }
+                    catch (Exception) {
+                        // the listener was closed at the end of the test
                     }
                 }) { IsBackground = true }.Start();
 
