@@ -44,6 +44,10 @@ namespace iSalesTicketExpress.Tests {
             tex = TexOn(Parms.Replace("next_ticke=1001", "next_ticke=1490"));
             Assert.True(tex.Available());
             Assert.Equal("Low Ticket Threshold 25 Remaining: 10", tex.ErrorMessage);
+
+            tex = TexOn(Parms.Replace("next_ticke=1001", "next_ticke=1500"));
+            Assert.False(tex.Available());
+            Assert.Equal("Low Ticket Threshold 25 Remaining: 0", tex.ErrorMessage);
         }
 
         [Fact]

@@ -88,7 +88,7 @@ namespace iSalesTicketExpress
                 }
                 if (TicketsRemaining <= LowTickThreshold)
                 {
-                    ret = true;
+                    ret = TicketsRemaining > 0;
                     try
                     {
                         sError = "Low Ticket Threshold " + LowTickThreshold.ToString() + " Remaining: " + TicketsRemaining.ToString();
