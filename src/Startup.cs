@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 namespace iSalesTicketExpress {
     public class Startup {
@@ -12,7 +13,7 @@ namespace iSalesTicketExpress {
         }
         public void Configure(IApplicationBuilder app) {
             app.UseCors(x => x
-                .AllowAnyOrigin()
+                .WithOrigins(Program.Configuration.GetSection("AllowedOrigins").Get<string[]>() ?? new string[0])
                 .AllowAnyMethod()
                 .AllowAnyHeader());
             app.UseSignalR(routes => routes.MapHub<ISalesHub>("/iSalesHub"));

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
 using Xunit;
 
 namespace iSalesTicketExpress.Tests {
@@ -32,6 +35,25 @@ namespace iSalesTicketExpress.Tests {
                 Assert.Equal(DateTime.Today.ToString("MMddyyyy", CultureInfo.InvariantCulture) + "1001", (string)sale["ticketId"]);
                 Assert.Equal("5001", (string)sale["transactionId"]);
                 Assert.Contains("oWinParm.next_ticke=1002", File.ReadAllLines(Path.Combine(settings["TexDirectory"], "texparm.txt")));
+            }
+        }
+
+        [Fact]
+        public void FulfillAnswersCrossOriginOnlyToTheOriginsSet() {
+            var settings = WebService.TexSettings(Parms);
+            settings["AllowedOrigins:0"] = "https://pos.example";
+            using (WebService service = new WebService(settings))
+            using (HttpClient client = new HttpClient()) {
+                foreach (string origin in new[] { "https://pos.example", "https://other.example" }) {
+                    HttpRequestMessage preflight = new HttpRequestMessage(HttpMethod.Options, service.Url + "/Fulfill");
+                    preflight.Headers.Add("Origin", origin);
+                    preflight.Headers.Add("Access-Control-Request-Method", "POST");
+                    preflight.Headers.Add("Access-Control-Request-Headers", "content-type");
+                    HttpResponseMessage response = client.SendAsync(preflight).Result;
+                    IEnumerable<string> allowed;
+                    Assert.Equal(origin == "https://pos.example" ? origin : null,
+                        response.Headers.TryGetValues("Access-Control-Allow-Origin", out allowed) ? allowed.Single() : null);
+                }
             }
         }
 
