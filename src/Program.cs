@@ -80,7 +80,7 @@ namespace iSalesTicketExpress
             .AddJsonFile("appsettings.json", optional: true, reloadOnChange: true);
             Configuration = configBuilder.Build();
 
-            string serverURL = "http://*:52127";
+            string serverURL = "http://localhost:52127";
             try {
                 if (args.Length > 0) {
                     serverURL = args[0];
