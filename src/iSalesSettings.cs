@@ -54,7 +54,7 @@ namespace iSalesTicketExpress
         public void NotifyBalloonText(string bText, int mseconds) {
             try {
                 _notifyIcon.BalloonTipText = bText;
-                _notifyIcon.ShowBalloonTip(5000);
+                _notifyIcon.ShowBalloonTip(mseconds);
             }
             catch { }
         }
