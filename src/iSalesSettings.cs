@@ -143,11 +143,6 @@ namespace iSalesTicketExpress
 
             };
 
-            _notifyIcon.BalloonTipClosed += (sender, e) =>
-            {
-                var thisIcon = (NotifyIcon)sender;
-            };
-
         }
  
         public ISalesPrinterSetting GetPrinterSettingForPrinterType(string printerType) {
