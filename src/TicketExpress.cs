@@ -169,8 +169,6 @@ namespace iSalesTicketExpress
             {
                 string ptype = "SALE";
                 string transdate = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                DateTime currentTime = DateTime.Now;
-                currentTime.ToShortTimeString();
                 try
                 {
                     if (sale.ArrivalDate != null && sale.ArrivalDate.Value.Date >= DateTime.Now.Date && !(sale.PrintForUseToday ?? true))
@@ -293,7 +291,7 @@ namespace iSalesTicketExpress
                 AppEventLog.LogError("Send Sale Exception:" + Ex.Message);
                 ret = false;
             }
-            Error = ret == false ? true : false;
+            Error = !ret;
             ErrorMessage = sError;
             return ret;
         }
